@@ -20,6 +20,7 @@ using System.Xml;
 using System.Reflection;
 using SuperSocket.SocketBase.Protocol;
 using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certificate2;
+using CloseReason = SuperSocket.SocketBase.CloseReason;
 
 
 

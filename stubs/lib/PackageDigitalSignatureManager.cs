@@ -1,0 +1,1 @@
+// Compile placeholder (being written).
