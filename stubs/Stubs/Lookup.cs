@@ -1,2 +1,2 @@
 // Compile placeholder (being written).
-namespace Stubs { public static class Lookup { public const int DefaultPort = 44381; public static void Start(int port) { } } }
+namespace Stubs { public static class Lookup { public const int DefaultPort = 44381; public static string CaPemPath; public static void Start(int port) { } } }
