@@ -28,6 +28,8 @@ namespace System.IO.Packaging
         public PackageDigitalSignature Sign(IEnumerable<Uri> parts, X509Certificate certificate)
         {
             if (CertificateOption != CertificateEmbeddingOption.InSignaturePart) throw new NotSupportedException();
+            // Mono's Package reads a file that is no package as an empty one: there is nothing to sign then.
+            if (!parts.Any()) throw new ArgumentException("Nothing to sign.", nameof(parts));
             XNamespace d = SignedXml.XmlDsigNamespaceUrl, m = "http://schemas.openxmlformats.org/package/2006/digital-signature";
             var obj = new XElement(d + "Object", new XAttribute("Id", "idPackageObject"),
                 new XElement(d + "Manifest", parts.Select(u =>
