@@ -1,4 +1,5 @@
 using SignUSBToken;
+using SignUSBToken.Tests;
 using System;
 using System.IO;
 using System.IO.Packaging;
