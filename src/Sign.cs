@@ -95,10 +95,43 @@ namespace SignUSBToken
 
         private void button_SignXML_Click(object sender, EventArgs e)
         {
+            X509Certificate2 cert = SelectValidCertificate();
+            OpenFileDialog openFile = new OpenFileDialog();
+            openFile.Filter = "XML (*.xml)|*.xml";
+            SaveFileDialog saveFile = new SaveFileDialog();
+            saveFile.Filter = "XML (*.xml)|*.xml";
+            if (cert != null && openFile.ShowDialog() == DialogResult.OK && saveFile.ShowDialog() == DialogResult.OK)
+            {
+                SignXML.SignNMua(cert, System.IO.File.ReadAllText(openFile.FileName)).Save(saveFile.FileName);
+            }
         }
 
         private void button_SignPdf_Click(object sender, EventArgs e)
         {
+            X509Certificate2 cert = SelectValidCertificate();
+            OpenFileDialog openFile = new OpenFileDialog();
+            openFile.Filter = "PDF (*.pdf)|*.pdf";
+            SaveFileDialog saveFile = new SaveFileDialog();
+            saveFile.Filter = "PDF (*.pdf)|*.pdf";
+            if (cert != null && openFile.ShowDialog() == DialogResult.OK && saveFile.ShowDialog() == DialogResult.OK)
+            {
+                SignPdf.SignFilePdf(cert, openFile.FileName, saveFile.FileName, DateTime.Now);
+            }
+        }
+
+        /// <summary>
+        /// Every certificate of the store is offered; one outside its validity is refused with a message.
+        /// Returns null when the choice is cancelled or refused.
+        /// </summary>
+        private X509Certificate2 SelectValidCertificate()
+        {
+            X509Certificate2 cert = CA.GetCertificate();
+            if (cert != null && !CA.CheckValidDate(cert, DateTime.Now))
+            {
+                MessageBox.Show("Chứng thư số đã hết hạn hoặc chưa đến ngày hiệu lực!");
+                return null;
+            }
+            return cert;
         }
 
         private void MenuItemHelper_Click(object sender, EventArgs e)
