@@ -86,7 +86,7 @@ namespace Stubs
             if (Xml.ContainsKey(id))
                 return Data(id, null, 1);
             string doc = Document(id), signed = (string)xd.Element(T + "xmlsign");
-            if (signed != null && XDocument.Parse(doc).Descendants("THDon").Any(t => t.Value.Contains("khởi tạo từ máy tính tiền")))
+            if (signed != null && Cash(id))
             {
                 if (!Checked(id, signed))
                     return Data(id, null, 2);
@@ -96,6 +96,8 @@ namespace Stubs
             }
             return Data(id, doc, 0);
         }
+
+        static bool Cash(Guid id) => XDocument.Parse(Document(id)).Descendants("THDon").Any(t => t.Value.Contains("khởi tạo từ máy tính tiền"));
 
         static object[] Data(Guid id, string xml, int status)
         {
@@ -113,12 +115,13 @@ namespace Stubs
                 E("date", i.date), E("dateCreate", i.date.Date), E("xmlsign", xml), E("status", status) };
         }
 
-        /// <summary>Stores the signed document (1) when it is the one given out and all its signatures verify, else 2.</summary>
+        /// <summary>Stores the signed document (1) when it is the one given out (a cash-register invoice: inside its
+        /// message) and all its signatures verify, else 2.</summary>
         static int ReceiveXml(XElement xd)
         {
             Guid id = (Guid)xd.Element(T + "guiid");
             string xml = (string)xd.Element(T + "xmlsign");
-            if (!issued.ContainsKey(id) || xml == null || !Checked(id, xml))
+            if (!issued.ContainsKey(id) || xml == null || !Checked(id, xml) || Cash(id) != xml.StartsWith("<TDiep"))
                 return 2;
             Xml[id] = xml;
             File.WriteAllText(Path.Combine(dir, "signed", id.ToString("N") + ".xml"), xml);

@@ -24,6 +24,7 @@ namespace Stubs
             ManualResetEvent done = new ManualResetEvent(false);
             using (WebSocket ws = new WebSocket("ws://127.0.0.1:44332/"))
             {
+                ws.Log.Output = (d, f) => { };
                 ws.OnMessage += (s, e) => { answer = e.Data; done.Set(); };
                 ws.OnClose += (s, e) => done.Set();
                 ws.Connect();
