@@ -1,11 +1,14 @@
 // Stand-in for the portal's web page: sends one message to SignUSBToken's WebSocket and prints the answer.
 // {SERIAL} in the message becomes the serial of the first certificate in the CurrentUser My store carrying MST.
+// The framework's ClientWebSocket reads frames in order: websocket-sharp's client can drop a message that the
+// server follows at once with its close, as SignUSBToken does.
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.WebSockets;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
-using WebSocketSharp;
 
 namespace Stubs
 {
@@ -20,21 +23,24 @@ namespace Stubs
                 store.Open(OpenFlags.ReadOnly);
                 message = message.Replace("{SERIAL}", store.Certificates.Cast<X509Certificate2>().First(c => c.Subject.Contains("MST:")).SerialNumber);
             }
-            string answer = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            using (WebSocket ws = new WebSocket("ws://127.0.0.1:44332/"))
+            using (ClientWebSocket ws = new ClientWebSocket())
             {
-                ws.Log.Output = (d, f) => { };
-                ws.OnMessage += (s, e) => { answer = e.Data; done.Set(); };
-                ws.OnClose += (s, e) => done.Set();
-                ws.Connect();
-                if (ws.ReadyState != WebSocketState.Open)
+                ws.ConnectAsync(new Uri("ws://127.0.0.1:44332/"), CancellationToken.None).Wait();
+                ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+                MemoryStream answer = new MemoryStream();
+                byte[] buffer = new byte[8192];
+                WebSocketReceiveResult received;
+                do
+                {
+                    received = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+                    answer.Write(buffer, 0, received.Count);
+                }
+                while (!received.EndOfMessage);
+                if (received.MessageType == WebSocketMessageType.Close)
                     return 1;
-                ws.Send(message);
-                done.WaitOne();
+                Console.WriteLine(Encoding.UTF8.GetString(answer.ToArray()));
+                return 0;
             }
-            Console.WriteLine(answer);
-            return answer == null ? 1 : 0;
         }
     }
 }
