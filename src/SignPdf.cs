@@ -28,9 +28,9 @@ namespace SignUSBToken
 
             DesignSign design = new DesignSign();
 
-            // Times-Roman with Cp1252 is not embedded, and the Vietnamese letters in the lines
-            // below fall outside that code page.
-            BaseFont fontNormal = BaseFont.CreateFont("Times-Roman", "Cp1252", false);
+            // The font is embedded with Identity-H encoding so the Vietnamese characters in
+            // the text nodes can be drawn.
+            BaseFont fontNormal = BaseFont.CreateFont("times.ttf", BaseFont.IDENTITY_H, BaseFont.EMBEDDED, true, SignUSBToken.Properties.Resources.times, null);
             design.setFont(fontNormal);
             design.setTextColor(70, 70, 240);
             design.setRect(350, 80, 210, 100);
@@ -41,8 +41,8 @@ namespace SignUSBToken
             design.appendText(new DesignSign.TextNode("Ðã được ký điện tử bởi", 1, 11));
             design.appendText(new DesignSign.TextNode("(Signed digitally by)", 3, 9));
             design.appendText(new DesignSign.TextNode(CertificateInfo.GetSubjectFields(chain[0]).GetField("CN"), 1, 11));
-            // The date shown is the local time at stamping, not the time parameter.
-            design.appendText(new DesignSign.TextNode("Ký ngày: " + String.Format("{0:dd/MM/yyyy}", DateTime.Now), 1, 9));
+            // The date shown is the time parameter.
+            design.appendText(new DesignSign.TextNode("Ký ngày: " + String.Format("{0:dd/MM/yyyy}", time), 1, 9));
             // The bool result is never returned; on failure SignFPdf has already shown a message
             // box.
             result = SignFPdf(cert, InputFile, OutputFile, design);
