@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -20,14 +19,6 @@ namespace SignUSBToken.Tests
             return ms.ToArray();
         }
 
-        static string Run(string tool, string args)
-        {
-            var p = Process.Start(new ProcessStartInfo(tool, args) { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return output;
-        }
-
         [Fact]
         public void SignFilePdf_StampsEveryPageWithGivenDate_SignatureValid()
         {
@@ -37,10 +28,11 @@ namespace SignUSBToken.Tests
 
             SignPdf.SignFilePdf(TestEnv.Token, input, output, new DateTime(2021, 3, 4));
 
-            string text = Run("pdftotext", "\"" + output + "\" -");
+            TestEnv.Run("pdftotext", "\"" + output + "\" \"" + output + ".txt\"");
+            string text = File.ReadAllText(output + ".txt");
             Assert.Equal(2, Regex.Matches(text, "Ký ngày: 04/03/2021").Count);
             Assert.Contains("được ký điện tử bởi", text);
-            Assert.Contains("Signature is Valid.", Run("pdfsig", "\"" + output + "\""));
+            Assert.Contains("Signature is Valid.", TestEnv.Run("pdfsig", "\"" + output + "\""));
         }
 
         [Fact]
