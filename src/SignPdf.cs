@@ -41,7 +41,6 @@ namespace SignUSBToken
             design.appendText(new DesignSign.TextNode("Ðã được ký điện tử bởi", 1, 11));
             design.appendText(new DesignSign.TextNode("(Signed digitally by)", 3, 9));
             design.appendText(new DesignSign.TextNode(CertificateInfo.GetSubjectFields(chain[0]).GetField("CN"), 1, 11));
-            // The date shown is the time parameter.
             design.appendText(new DesignSign.TextNode("Ký ngày: " + String.Format("{0:dd/MM/yyyy}", time), 1, 9));
             // The bool result is never returned; on failure SignFPdf has already shown a message
             // box.
