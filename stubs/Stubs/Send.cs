@@ -1,4 +1,5 @@
-// Stand-in for the portal's web page: sends one message to SignUSBToken's WebSocket and prints the answer.
+// Stand-in for the portal's web page: sends one message to SignUSBToken's WebSocket and prints the answer
+// (none: exit code 1, after the close or two minutes).
 // {SERIAL} in the message becomes the serial of the first certificate in the CurrentUser My store carrying MST.
 // The framework's ClientWebSocket reads frames in order: websocket-sharp's client can drop a message that the
 // server follows at once with its close, as SignUSBToken does.
@@ -9,6 +10,7 @@ using System.Net.WebSockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Stubs
 {
@@ -32,7 +34,10 @@ namespace Stubs
                 WebSocketReceiveResult received;
                 do
                 {
-                    received = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+                    Task<WebSocketReceiveResult> next = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                    if (!next.Wait(TimeSpan.FromMinutes(2)))
+                        return 1;
+                    received = next.Result;
                     answer.Write(buffer, 0, received.Count);
                 }
                 while (!received.EndOfMessage);
