@@ -49,7 +49,7 @@ namespace SignUSBToken.Tests
                 Thread ui = new Thread(() => typeof(Sign).Assembly.EntryPoint.Invoke(null, null)) { IsBackground = true };
                 ui.SetApartmentState(ApartmentState.STA);
                 ui.Start();
-                for (int i = 0; i < 100 && Sign.wsServer == null; i++)
+                for (int i = 0; i < 100 && (!Listening(44332) || !Application.OpenForms.OfType<Sign>().Any()); i++)
                     Thread.Sleep(100);
             }
         }
@@ -57,20 +57,7 @@ namespace SignUSBToken.Tests
         /// <summary>Sends one message as a page does; the answer, or null when none comes in time.</summary>
         public static string Send(string message, int waitMs = 60000)
         {
-            string answer = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
-            using (WebSocketSharp.WebSocket ws = new WebSocketSharp.WebSocket("ws://127.0.0.1:44332/"))
-            {
-                ws.Log.Output = (d, f) => { };
-                ws.OnMessage += (s, e) => { answer = e.Data; done.Set(); };
-                ws.OnClose += (s, e) => done.Set();
-                ws.Connect();
-                if (ws.ReadyState != WebSocketSharp.WebSocketState.Open)
-                    return null;
-                ws.Send(message);
-                done.Wait(waitMs);
-            }
-            return answer;
+            return Stubs.Send.Message(message, TimeSpan.FromMilliseconds(waitMs));
         }
 
         /// <summary>Answers the next certificate dialog: OK on the token's certificate, or Cancel.</summary>
@@ -108,6 +95,19 @@ namespace SignUSBToken.Tests
                 }
                 throw new TimeoutException("no form opened");
             });
+        }
+
+        private static bool Listening(int port)
+        {
+            try
+            {
+                new System.Net.Sockets.TcpClient("127.0.0.1", port).Close();
+                return true;
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return false;
+            }
         }
 
         public static Control[] All(Control parent)

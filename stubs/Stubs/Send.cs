@@ -25,6 +25,16 @@ namespace Stubs
                 store.Open(OpenFlags.ReadOnly);
                 message = message.Replace("{SERIAL}", store.Certificates.Cast<X509Certificate2>().First(c => c.Subject.Contains("MST:")).SerialNumber);
             }
+            string answer = Message(message, TimeSpan.FromMinutes(2));
+            if (answer == null)
+                return 1;
+            Console.WriteLine(answer);
+            return 0;
+        }
+
+        /// <summary>Sends one message as a page does: the answer, or null after a close or the wait.</summary>
+        public static string Message(string message, TimeSpan wait)
+        {
             using (ClientWebSocket ws = new ClientWebSocket())
             {
                 ws.ConnectAsync(new Uri("ws://127.0.0.1:44332/"), CancellationToken.None).Wait();
@@ -35,16 +45,13 @@ namespace Stubs
                 do
                 {
                     Task<WebSocketReceiveResult> next = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
-                    if (!next.Wait(TimeSpan.FromMinutes(2)))
-                        return 1;
+                    if (!next.Wait(wait))
+                        return null;
                     received = next.Result;
                     answer.Write(buffer, 0, received.Count);
                 }
                 while (!received.EndOfMessage);
-                if (received.MessageType == WebSocketMessageType.Close)
-                    return 1;
-                Console.WriteLine(Encoding.UTF8.GetString(answer.ToArray()));
-                return 0;
+                return received.MessageType == WebSocketMessageType.Close ? null : Encoding.UTF8.GetString(answer.ToArray());
             }
         }
     }
