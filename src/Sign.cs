@@ -95,43 +95,38 @@ namespace SignUSBToken
 
         private void button_SignXML_Click(object sender, EventArgs e)
         {
-            X509Certificate2 cert = SelectValidCertificate();
-            OpenFileDialog openFile = new OpenFileDialog();
-            openFile.Filter = "XML (*.xml)|*.xml";
-            SaveFileDialog saveFile = new SaveFileDialog();
-            saveFile.Filter = "XML (*.xml)|*.xml";
-            if (cert != null && openFile.ShowDialog() == DialogResult.OK && saveFile.ShowDialog() == DialogResult.OK)
-            {
-                SignXML.SignNMua(cert, System.IO.File.ReadAllText(openFile.FileName)).Save(saveFile.FileName);
-            }
+            SignFile("XML (*.xml)|*.xml", (cert, input, output) => SignXML.SignNMua(cert, System.IO.File.ReadAllText(input)).Save(output));
         }
 
         private void button_SignPdf_Click(object sender, EventArgs e)
         {
-            X509Certificate2 cert = SelectValidCertificate();
-            OpenFileDialog openFile = new OpenFileDialog();
-            openFile.Filter = "PDF (*.pdf)|*.pdf";
-            SaveFileDialog saveFile = new SaveFileDialog();
-            saveFile.Filter = "PDF (*.pdf)|*.pdf";
-            if (cert != null && openFile.ShowDialog() == DialogResult.OK && saveFile.ShowDialog() == DialogResult.OK)
-            {
-                SignPdf.SignFilePdf(cert, openFile.FileName, saveFile.FileName, DateTime.Now);
-            }
+            SignFile("PDF (*.pdf)|*.pdf", (cert, input, output) => SignPdf.SignFilePdf(cert, input, output, DateTime.Now));
         }
 
         /// <summary>
-        /// Every certificate of the store is offered; one outside its validity is refused with a message.
-        /// Returns null when the choice is cancelled or refused.
+        /// Every certificate of the store is offered, and one outside its validity is refused with a message;
+        /// then the file to sign and where to save it are chosen.
         /// </summary>
-        private X509Certificate2 SelectValidCertificate()
+        private void SignFile(string filter, Action<X509Certificate2, string, string> sign)
         {
             X509Certificate2 cert = CA.GetCertificate();
-            if (cert != null && !CA.CheckValidDate(cert, DateTime.Now))
+            if (cert == null)
+            {
+                return;
+            }
+            if (!CA.CheckValidDate(cert, DateTime.Now))
             {
                 MessageBox.Show("Chứng thư số đã hết hạn hoặc chưa đến ngày hiệu lực!");
-                return null;
+                return;
             }
-            return cert;
+            OpenFileDialog openFile = new OpenFileDialog();
+            openFile.Filter = filter;
+            SaveFileDialog saveFile = new SaveFileDialog();
+            saveFile.Filter = filter;
+            if (openFile.ShowDialog() == DialogResult.OK && saveFile.ShowDialog() == DialogResult.OK)
+            {
+                sign(cert, openFile.FileName, saveFile.FileName);
+            }
         }
 
         private void MenuItemHelper_Click(object sender, EventArgs e)
