@@ -22,16 +22,15 @@ namespace SignUSBToken.Tests
         public static readonly string Root = FindRoot();
         private static bool started;
 
-        public static X509Certificate2 Token
+        public static X509Certificate2 Token => token.Value;
+
+        private static readonly Lazy<X509Certificate2> token = new Lazy<X509Certificate2>(() =>
         {
-            get
-            {
-                Run("bash", Path.Combine(Root, "stubs", "token.sh"));
-                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-                store.Open(OpenFlags.ReadOnly);
-                return store.Certificates.Cast<X509Certificate2>().First(c => c.Subject.Contains("MST:") && c.HasPrivateKey);
-            }
-        }
+            Run("bash", Path.Combine(Root, "stubs", "token.sh"));
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            return store.Certificates.Cast<X509Certificate2>().First(c => c.Subject.Contains("MST:") && c.HasPrivateKey);
+        });
 
         public static void Start()
         {
