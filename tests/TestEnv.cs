@@ -38,7 +38,7 @@ namespace SignUSBToken.Tests
             {
                 if (started) return;
                 started = true;
-                Run("bash", Path.Combine(Root, "stubs", "token.sh"));
+                token.Value.ToString();
                 Stubs.Portal.Start(Stubs.Portal.DefaultPort);
                 Stubs.Lookup.Start(Stubs.Lookup.DefaultPort);
                 if (Stubs.Lookup.CaPemPath != null)
