@@ -95,7 +95,7 @@ namespace SignUSBToken
 
         private void button_SignXML_Click(object sender, EventArgs e)
         {
-            SignFile("XML (*.xml)|*.xml", (cert, input, output) => SignXML.SignNMua(cert, System.IO.File.ReadAllText(input)).Save(output));
+            SignFile("XML (*.xml)|*.xml", (cert, input, output) => System.IO.File.WriteAllText(output, SignXML.SignNMua(cert, System.IO.File.ReadAllText(input)).OuterXml));
         }
 
         private void button_SignPdf_Click(object sender, EventArgs e)

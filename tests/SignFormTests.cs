@@ -55,7 +55,7 @@ namespace SignUSBToken.Tests
             File.WriteAllText(input, "<HDon><DLHDon Id=\"SigningData-1\"><TTChung><SHDon>0000001</SHDon></TTChung></DLHDon><DSCKS><NBan/><NMua/></DSCKS></HDon>");
             SignWithButton("button_SignXML", TestEnv.Token, input, output);
             System.Threading.Thread.Sleep(500);
-            XmlDocument doc = new XmlDocument();
+            XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
             doc.Load(output);
             SignedXml signed = new SignedXml(doc);
             signed.LoadXml((XmlElement)doc.SelectSingleNode("/HDon/DSCKS/NMua/*[local-name()='Signature']"));
