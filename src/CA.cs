@@ -31,6 +31,7 @@ namespace SignUSBToken
             {
                 X509Certificate2Enumerator en = signerCertificates.GetEnumerator();
                 en.MoveNext();
+                store.Close();
                 return en.Current;
             }
             else

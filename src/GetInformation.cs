@@ -41,7 +41,7 @@ namespace SignUSBToken
                     string token = root["token"];
 
                     string tinRev = TaxCode;
-                    string postData = $"q={WebUtility.UrlDecode(tinRev)}&type=auto&token={WebUtility.UrlDecode(token)}&force-search=1";
+                    string postData = $"q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
                     string url = $"https://masothue.com/Ajax/Search/";
 
                     // All three calls go through the same HttpRequest, so its settings, such as
@@ -65,7 +65,7 @@ namespace SignUSBToken
                                 informationCompany.CompanyGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlDecode(tinRev)}&type=auto&token={WebUtility.UrlDecode(token)}&force-search=1";
+                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
                                 response = request.Get(url2);
                                 string GetHtml3 = "";
@@ -197,7 +197,7 @@ namespace SignUSBToken
                     string token = root["token"];
 
                     string tinRev = TaxCode;
-                    string postData = $"q={WebUtility.UrlDecode(tinRev)}&type=auto&token={WebUtility.UrlDecode(token)}&force-search=1";
+                    string postData = $"q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
                     string url = $"https://masothue.com/Ajax/Search/";
 
                     response = request.Post(url, postData, "application/x-www-form-urlencoded; charset=UTF-8");
@@ -216,7 +216,7 @@ namespace SignUSBToken
                                 informationPerson.PersonGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlDecode(tinRev)}&type=auto&token={WebUtility.UrlDecode(token)}&force-search=1";
+                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
                                 response = request.Get(url2);
                                 string GetHtml3 = "";
@@ -314,10 +314,10 @@ namespace SignUSBToken
                     if (!string.IsNullOrWhiteSpace(response.Content))
                     {
                         JObject ComSearchByTaxCode = JObject.Parse(response.Content);
-                        // A missing "code", "name", "address" or "director" key makes the indexer
-                        // return null, so ToString throws, and the exception is rethrown to the
-                        // caller.
-                        if(ComSearchByTaxCode["code"].ToString() != null)
+                        // A reply without "code" is not found. A missing "name", "address" or
+                        // "director" key makes the indexer return null, so ToString throws, and the
+                        // exception is rethrown to the caller.
+                        if(ComSearchByTaxCode["code"] != null)
                         {
                             informationCompany.CompanyTaxCode = ComSearchByTaxCode["code"].ToString();
                             informationCompany.CompanyName = ComSearchByTaxCode["name"].ToString();

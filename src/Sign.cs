@@ -274,6 +274,17 @@ namespace SignUSBToken
                         return;
                     }
 
+                    // Documents are fetched from and sent back to the portal that the WebService address
+                    // setting names, and to no other domain that a page names.
+                    if (!string.Equals(dataSign.domain + "/SignUSB/WebService.asmx", Properties.Settings.Default.SignUSBToken_ServiceSignUSB_WebService, StringComparison.OrdinalIgnoreCase))
+                    {
+                        _dataToSign.action = -2;
+                        _dataToSign.message = "Ký không thành công, tên miền không được phép : " + dataSign.domain;
+                        string strJsond = JsonConvert.SerializeObject(_dataToSign);
+                        session.Send(strJsond);
+                        session.Close();
+                        return;
+                    }
                     if (dataSign.datatype == "pdf") //kiem tra thong tin hoa don pdf
                     {
                             SignListTempatePDFData(_X509Certificate2, dataSign, session);
@@ -398,29 +409,13 @@ namespace SignUSBToken
                     if(Sign!=null)
                     {                       
                         XmlNode xemlData1 = Sign.DocumentElement.SelectSingleNode("/HDon/DLHDon/TTChung/THDon");
-                        if ( xemlData1 != null)
+                        if (xemlData1 != null && xemlData1.InnerText.Contains("khởi tạo từ máy tính tiền"))
                         {
-                           
-                            if (xemlData1.InnerText.Contains("khởi tạo từ máy tính tiền"))
-                            {
-                                entry.xmlsign = Sign.InnerXml;
-                                
-                                xemlData = service.SendDataSignXML(_dataSignid, entry);
-                                Sign = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date, xemlData.dateCreate, _dataSignid.datatype);
-                                if (Sign != null)
-                                {
-                                    xemlData.xmlsign = Sign.InnerXml;
-                                    xemlData.status = 1;
-                                    xemlData.signUSBTokenV = versionsign;
-                                    entry.number = xemlData.number;
-                                    entry.date = xemlData.date;
-                                    entry.dateCreate = xemlData.dateCreate;
-                                    entry.templatecode = xemlData.templatecode;
-                                    entry.invoiceSeries = xemlData.invoiceSeries;
-                                    entry.status = xemlData.status = service.ReceiveDataSignXML(_dataSignid, xemlData);
-                                }
-                            }
-                            else
+                            entry.xmlsign = Sign.InnerXml;
+                            
+                            xemlData = service.SendDataSignXML(_dataSignid, entry);
+                            Sign = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date, xemlData.dateCreate, _dataSignid.datatype);
+                            if (Sign != null)
                             {
                                 xemlData.xmlsign = Sign.InnerXml;
                                 xemlData.status = 1;
@@ -430,9 +425,21 @@ namespace SignUSBToken
                                 entry.dateCreate = xemlData.dateCreate;
                                 entry.templatecode = xemlData.templatecode;
                                 entry.invoiceSeries = xemlData.invoiceSeries;
-
                                 entry.status = xemlData.status = service.ReceiveDataSignXML(_dataSignid, xemlData);
                             }
+                        }
+                        else
+                        {
+                            xemlData.xmlsign = Sign.InnerXml;
+                            xemlData.status = 1;
+                            xemlData.signUSBTokenV = versionsign;
+                            entry.number = xemlData.number;
+                            entry.date = xemlData.date;
+                            entry.dateCreate = xemlData.dateCreate;
+                            entry.templatecode = xemlData.templatecode;
+                            entry.invoiceSeries = xemlData.invoiceSeries;
+
+                            entry.status = xemlData.status = service.ReceiveDataSignXML(_dataSignid, xemlData);
                         }
                     }
                     continue;

@@ -96,9 +96,9 @@ namespace SignUSBToken
                 // The certificate is stored inside the signature part, so a verifier needs no
                 // separate copy.
                 signatureManager.CertificateOption = CertificateEmbeddingOption.InSignaturePart;
-                // Only the collected part URIs reach Sign; the relationship selectors gathered
-                // alongside are never passed, so relationships themselves are not signed.
-                PackageDigitalSignature result = signatureManager.Sign((IEnumerable<Uri>)partsToSign, (X509Certificate)certificate);
+                // The relationship selectors gathered alongside are signed too, so the relationships
+                // themselves cannot be changed unnoticed.
+                PackageDigitalSignature result = signatureManager.Sign((IEnumerable<Uri>)partsToSign, (X509Certificate)certificate, (IEnumerable<PackageRelationshipSelector>)relationshipsToSign);
                 package.Close();
                 flag = true;
             }

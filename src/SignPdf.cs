@@ -20,7 +20,7 @@ namespace SignUSBToken
     {
         #region sign now
 
-        public static void SignFilePdf(X509Certificate2 cert, String InputFile, String OutputFile, DateTime time)
+        public static bool SignFilePdf(X509Certificate2 cert, String InputFile, String OutputFile, DateTime time)
         {
             Boolean result = false;
             var certParser = new X509CertificateParser();
@@ -42,9 +42,9 @@ namespace SignUSBToken
             design.appendText(new DesignSign.TextNode("(Signed digitally by)", 3, 9));
             design.appendText(new DesignSign.TextNode(CertificateInfo.GetSubjectFields(chain[0]).GetField("CN"), 1, 11));
             design.appendText(new DesignSign.TextNode("Ký ngày: " + String.Format("{0:dd/MM/yyyy}", time), 1, 9));
-            // The bool result is never returned; on failure SignFPdf has already shown a message
-            // box.
+            // On failure SignFPdf has already shown a message box.
             result = SignFPdf(cert, InputFile, OutputFile, design);
+            return result;
         }
         #endregion
         #region sign stream
@@ -89,12 +89,13 @@ namespace SignUSBToken
             try
             {
                 PdfReader reader = new PdfReader(SourcePdfFileName);
-                // If signing throws, this stream is never closed; FileMode.Create has already
-                // truncated an existing file by that point.
-                FileStream fileoutput = new FileStream(DestPdfFileName, FileMode.Create, FileAccess.ReadWrite);
+                // The file is opened only once signing has succeeded, so a failure leaves an
+                // existing file as it was.
                 byte[] outb = SignFPdf(cert, reader, design).ToArray();
+                using (FileStream fileoutput = new FileStream(DestPdfFileName, FileMode.Create, FileAccess.ReadWrite))
+                {
                     fileoutput.Write(outb, 0, outb.Length);
-                fileoutput.Close();
+                }
             }
             catch (Exception ex)
             {

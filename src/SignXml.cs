@@ -336,6 +336,12 @@ namespace SignUSBToken
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 
+			// This reference digests the SigningTime object, which binds the signing time to the
+			// signature.
+			Reference reference1 = new Reference("#" + SigningTimeObject.Id);
+			reference1.DigestMethod = "http://www.w3.org/2001/04/xmlenc#sha256";
+			signedXml.AddReference(reference1);
+
 			// Add the key to the signature.
 			KeyInfo keyInfo = new KeyInfo();
 			KeyInfoX509Data clause = new KeyInfoX509Data(cert);
@@ -404,6 +410,10 @@ namespace SignUSBToken
 			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
+
+			// This reference digests the SigningTime object, which binds the signing time to the
+			// signature.
+			signedXml.AddReference(new Reference("#" + SigningTimeObject.Id));
 
 			// Add the key to the signature.
 			KeyInfo keyInfo = new KeyInfo();

@@ -61,8 +61,12 @@ public class OfficeTests : IDisposable
             Assert.Equal(TestEnv.Token.Thumbprint, cert.Thumbprint);
             Assert.True(signed.CheckSignature(cert, true));
             var refs = xml.GetElementsByTagName("Manifest", Dsig)[0].ChildNodes.Cast<XmlElement>().ToList();
-            Assert.Equal(new[] { "/word/document.xml", "/word/styles.xml" }, refs.Select(r => r.GetAttribute("URI").Split('?')[0]));
-            foreach (var r in refs)
+            Assert.Equal(new[] { "/word/document.xml", "/word/styles.xml", "/_rels/.rels", "/word/_rels/document.xml.rels" }, refs.Select(r => r.GetAttribute("URI").Split('?')[0]));
+            // The relationships walked through are signed as well, each in the relationship part of its source.
+            var walked = new[] { p.GetRelationshipsByType(Rels + "officeDocument/2006/relationships/officeDocument").Single().Id,
+                p.GetPart(new Uri("/word/document.xml", UriKind.Relative)).GetRelationships().Single().Id };
+            Assert.Equal(walked, refs.Skip(2).Select(r => r.GetElementsByTagName("RelationshipReference", Rels + "package/2006/digital-signature")[0].Attributes["SourceId"].Value));
+            foreach (var r in refs.Take(2))
                 using (var s = p.GetPart(new Uri(r.GetAttribute("URI").Split('?')[0], UriKind.Relative)).GetStream())
                     Assert.Equal(Convert.ToBase64String(SHA1.Create().ComputeHash(s)), r["DigestValue", Dsig].InnerText);
         }

@@ -36,6 +36,20 @@ namespace SignUSBToken.Tests
         }
 
         [Fact]
+        public void SignFilePdf_SigningFails_KeepsTheExistingOutput()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            string input = Path.Combine(dir, "in.pdf"), output = Path.Combine(dir, "out.pdf");
+            File.WriteAllBytes(input, Pdf(1));
+            File.WriteAllText(output, "bản đã ký trước");
+            // A certificate without its private key: signing throws, and the error is shown in a message box.
+            var shown = TestEnv.OnForm(f => f.GetType().Name == "MessageBoxForm", f => f.Close());
+            SignPdf.SignFilePdf(new System.Security.Cryptography.X509Certificates.X509Certificate2(TestEnv.Token.RawData), input, output, DateTime.Now);
+            shown.Wait();
+            Assert.Equal("bản đã ký trước", File.ReadAllText(output));
+        }
+
+        [Fact]
         public void SignFPdfSHA1_CmsSignsByteRangeWithSha1()
         {
             byte[] signed = SignPdf.SignFPdfSHA1(TestEnv.Token, new iTextSharp.text.pdf.PdfReader(Pdf(1)), null).ToArray();

@@ -104,6 +104,8 @@ namespace SignUSBToken.Tests
             Assert.Equal(6, (int)Ask("xml", true, r => r["listsign"][0]["SerialNumber"] = "01")["action"]);
             Assert.Equal(5, (int)Ask("xml", true, r => r.Remove("listsign"))["action"]);
             Assert.Equal(-2, (int)Ask("xml", false)["action"]);
+            // A page naming a domain other than the portal's gets nothing fetched or signed.
+            Assert.Equal(-2, (int)Ask("xml", true, r => r["domain"] = "http://127.0.0.2:44380")["action"]);
         }
 
         [Fact]

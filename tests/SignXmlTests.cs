@@ -11,11 +11,19 @@ namespace SignUSBToken.Tests
     {
         const string Invoice = "<HDon><DLHDon><TTChung><SHDon/><TDLap/><NLap/></TTChung></DLHDon><DSCKS><NBan/><NMua/></DSCKS></HDon>";
 
-        static void Verifies(XmlDocument doc, string signer)
+        static void Verifies(XmlDocument doc, string signer, bool valid = true)
         {
             SignedXml signed = new SignedXml(doc);
             signed.LoadXml((XmlElement)doc.SelectSingleNode(signer + "/*[local-name()='Signature']"));
-            Assert.True(signed.CheckSignature(TestEnv.Token, true));
+            Assert.Equal(valid, signed.CheckSignature(TestEnv.Token, true));
+        }
+
+        // The signing time is signed too: once it is changed, the signature no longer verifies.
+        static void SigningTimeIsSigned(XmlDocument doc, string signer)
+        {
+            Verifies(doc, signer);
+            doc.GetElementsByTagName("SigningTime", SignedXml.XmlDsigNamespaceUrl)[0].InnerText = "2000-01-01T00:00:00";
+            Verifies(doc, signer, false);
         }
 
         [Fact]
@@ -28,8 +36,8 @@ namespace SignUSBToken.Tests
             Assert.Equal("2026-03-05", nban.SelectSingleNode("/HDon/DLHDon/TTChung/TDLap").InnerText);
             Assert.Equal("2026-03-05", nban.SelectSingleNode("/HDon/DSCKS/NBan/NKy").InnerText);
             Verifies(SignXML.SignNMua(cert, nban.OuterXml), "/HDon/DSCKS/NMua");
-            Verifies(SignXML.SignNBanSigningTime(cert, Invoice, 7, DateTime.Now, DateTime.Now), "/HDon/DSCKS/NBan");
-            Verifies(SignXML.SignRegistration(cert, "<TKhai><DLTKhai/><DSCKS><NNT/></DSCKS></TKhai>", DateTime.Now), "/TKhai/DSCKS/NNT");
+            SigningTimeIsSigned(SignXML.SignNBanSigningTime(cert, Invoice, 7, DateTime.Now, DateTime.Now), "/HDon/DSCKS/NBan");
+            SigningTimeIsSigned(SignXML.SignRegistration(cert, "<TKhai><DLTKhai/><DSCKS><NNT/></DSCKS></TKhai>", DateTime.Now), "/TKhai/DSCKS/NNT");
         }
 
         [Fact]

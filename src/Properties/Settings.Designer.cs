@@ -16,7 +16,7 @@ namespace SignUSBToken.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:44380/SignUSB/WebService.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:44380/SignUSB/WebService.asmx")]
         public string SignUSBToken_ServiceSignUSB_WebService {
             get {
                 return ((string)(this["SignUSBToken_ServiceSignUSB_WebService"]));

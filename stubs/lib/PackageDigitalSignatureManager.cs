@@ -1,6 +1,6 @@
 // Stands for WindowsBase's PackageDigitalSignatureManager and PackageRelationshipSelector, which throw
-// NotImplementedException under Mono: signs parts of an OPC package (ECMA-376 Part 2 digital signature: origin part,
-// XML signature part) through SignedXml.
+// NotImplementedException under Mono: signs parts and relationships of an OPC package (ECMA-376 Part 2 digital
+// signature: origin part, XML signature part) through SignedXml.
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -15,7 +15,15 @@ namespace System.IO.Packaging
 
     public sealed class PackageRelationshipSelector
     {
-        public PackageRelationshipSelector(Uri sourceUri, PackageRelationshipSelectorType selectorType, string selectionCriteria) { }
+        public PackageRelationshipSelector(Uri sourceUri, PackageRelationshipSelectorType selectorType, string selectionCriteria)
+        {
+            SourceUri = sourceUri;
+            SelectorType = selectorType;
+            SelectionCriteria = selectionCriteria;
+        }
+        public Uri SourceUri { get; }
+        public PackageRelationshipSelectorType SelectorType { get; }
+        public string SelectionCriteria { get; }
     }
 
     public sealed class PackageDigitalSignatureManager
@@ -25,7 +33,7 @@ namespace System.IO.Packaging
         public PackageDigitalSignatureManager(Package package) { this.package = package; }
         public CertificateEmbeddingOption CertificateOption { get; set; }
 
-        public PackageDigitalSignature Sign(IEnumerable<Uri> parts, X509Certificate certificate)
+        public PackageDigitalSignature Sign(IEnumerable<Uri> parts, X509Certificate certificate, IEnumerable<PackageRelationshipSelector> relationshipSelectors)
         {
             if (CertificateOption != CertificateEmbeddingOption.InSignaturePart) throw new NotSupportedException();
             // Mono's Package reads a file that is no package as an empty one: there is nothing to sign then.
@@ -39,7 +47,7 @@ namespace System.IO.Packaging
                         return new XElement(d + "Reference", new XAttribute("URI", u + "?ContentType=" + part.ContentType),
                             new XElement(d + "DigestMethod", new XAttribute("Algorithm", SignedXml.XmlDsigSHA1Url)),
                             new XElement(d + "DigestValue", Convert.ToBase64String(SHA1.Create().ComputeHash(s))));
-                })),
+                }), relationshipSelectors.GroupBy(r => r.SourceUri.OriginalString).Select(g => RelationshipReference(g.ToList(), d, m))),
                 new XElement(d + "SignatureProperties", new XElement(d + "SignatureProperty", new XAttribute("Id", "idSignatureTime"), new XAttribute("Target", "#SignatureIdValue"),
                     new XElement(m + "SignatureTime", new XAttribute(XNamespace.Xmlns + "mdssi", m.NamespaceName),
                         new XElement(m + "Format", "YYYY-MM-DDThh:mm:ssTZD"), new XElement(m + "Value", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"))))));
@@ -67,6 +75,29 @@ namespace System.IO.Packaging
             using (var w = XmlWriter.Create(s))
                 signed.GetXml().WriteTo(w);
             return new PackageDigitalSignature();
+        }
+
+        // One source's relationship part through the relationship transform (ECMA-376 Part 2): only the selected
+        // relationships, ordered by Id, with TargetMode written out, then canonical XML.
+        XElement RelationshipReference(List<PackageRelationshipSelector> selectors, XNamespace d, XNamespace m)
+        {
+            Uri source = selectors[0].SourceUri;
+            XNamespace r = "http://schemas.openxmlformats.org/package/2006/relationships";
+            var relationships = source.OriginalString == "/" ? package.GetRelationships() : package.GetPart(source).GetRelationships();
+            var chosen = relationships.Where(rel => selectors.Any(sel => sel.SelectorType == PackageRelationshipSelectorType.Id ? rel.Id == sel.SelectionCriteria : rel.RelationshipType == sel.SelectionCriteria));
+            var doc = new XmlDocument();
+            doc.LoadXml(new XElement(r + "Relationships", chosen.OrderBy(rel => rel.Id, StringComparer.Ordinal).Select(rel => new XElement(r + "Relationship",
+                new XAttribute("Id", rel.Id), new XAttribute("Target", rel.TargetUri.OriginalString), new XAttribute("TargetMode", rel.TargetMode), new XAttribute("Type", rel.RelationshipType)))).ToString());
+            var c14n = new XmlDsigC14NTransform();
+            c14n.LoadInput(doc);
+            return new XElement(d + "Reference", new XAttribute("URI", PackUriHelper.GetRelationshipPartUri(source) + "?ContentType=application/vnd.openxmlformats-package.relationships+xml"),
+                new XElement(d + "Transforms",
+                    new XElement(d + "Transform", new XAttribute("Algorithm", "http://schemas.openxmlformats.org/package/2006/RelationshipTransform"), new XAttribute(XNamespace.Xmlns + "mdssi", m.NamespaceName),
+                        selectors.Select(sel => sel.SelectorType == PackageRelationshipSelectorType.Id ? new XElement(m + "RelationshipReference", new XAttribute("SourceId", sel.SelectionCriteria))
+                            : new XElement(m + "RelationshipsGroupReference", new XAttribute("SourceType", sel.SelectionCriteria)))),
+                    new XElement(d + "Transform", new XAttribute("Algorithm", SignedXml.XmlDsigC14NTransformUrl))),
+                new XElement(d + "DigestMethod", new XAttribute("Algorithm", SignedXml.XmlDsigSHA1Url)),
+                new XElement(d + "DigestValue", Convert.ToBase64String(SHA1.Create().ComputeHash((Stream)c14n.GetOutput(typeof(Stream))))));
         }
     }
 }
