@@ -42,9 +42,12 @@ namespace SignUSBToken.Tests
             string input = Path.Combine(dir, "in.pdf"), output = Path.Combine(dir, "out.pdf");
             File.WriteAllBytes(input, Pdf(1));
             File.WriteAllText(output, "bản đã ký trước");
-            // A certificate without its private key: signing throws, and the error is shown in a message box.
+            // A certificate without its private key: signing throws, and the error is shown in a message box,
+            // on the program's own thread as for its button.
+            TestEnv.Start();
             var shown = TestEnv.OnForm(f => f.GetType().Name == "MessageBoxForm", f => f.Close());
-            SignPdf.SignFilePdf(new System.Security.Cryptography.X509Certificates.X509Certificate2(TestEnv.Token.RawData), input, output, DateTime.Now);
+            System.Windows.Forms.Application.OpenForms.OfType<Sign>().First().Invoke((Action)(() =>
+                SignPdf.SignFilePdf(new System.Security.Cryptography.X509Certificates.X509Certificate2(TestEnv.Token.RawData), input, output, DateTime.Now)));
             shown.Wait();
             Assert.Equal("bản đã ký trước", File.ReadAllText(output));
         }
