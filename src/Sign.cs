@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using Org.BouncyCastle.X509;
 using SignUSBToken.ServiceSignUSB;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
-using SignUSBToken.ServiceSignUSB;
 using SuperWebSocket;
 using SuperSocket.SocketBase;
 using Microsoft.Win32;
