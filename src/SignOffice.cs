@@ -53,14 +53,14 @@ namespace SignUSBToken
             // recorded.
             if (relationship.TargetMode == TargetMode.Internal)
             {
-                PackagePart part = relationship.Package.GetPart(PackUriHelper.ResolvePartUri(relationship.SourceUri, (Uri)relationship.TargetUri));
+                PackagePart part = relationship.Package.GetPart(PackUriHelper.ResolvePartUri(relationship.SourceUri, relationship.TargetUri));
                 // The part list doubles as a visited set, so a relationship cycle between parts
                 // stops here instead of recursing forever.
                 if (!partsToSign.Contains(part.Uri))
                 {
                     partsToSign.Add(part.Uri);
-                    foreach (PackageRelationship relationship1 in part.GetRelationships())
-                        this.AddSignableItems(relationship1, partsToSign, relationshipsToSign);
+                    foreach (PackageRelationship partRelationship in part.GetRelationships())
+                        this.AddSignableItems(partRelationship, partsToSign, relationshipsToSign);
                 }
             }
         }
@@ -71,26 +71,18 @@ namespace SignUSBToken
         /// </summary>
         public bool AddSignature1(X509Certificate2 certificate)
         {
-            string text1 = "C:\\Users\\user1\\Desktop\\ky\\1.docx";
-            bool flag;
+            string fileName = "C:\\Users\\user1\\Desktop\\ky\\1.docx";
+            bool signed;
             try
             {
                 List<Uri> partsToSign = new List<Uri>();
                 List<PackageRelationshipSelector> relationshipsToSign = new List<PackageRelationshipSelector>();
-                List<Uri> uriList = new List<Uri>();
-                Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
-                Package package = Package.Open(text1, FileMode.Open, FileAccess.ReadWrite);
+                Package package = Package.Open(fileName, FileMode.Open, FileAccess.ReadWrite);
                 // Only parts reachable from the main document relationship are signed; parts
                 // hanging off other package-level relationships stay out.
-                IEnumerator<PackageRelationship> enumerator = package.GetRelationshipsByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument").GetEnumerator();
-                while (enumerator.MoveNext())
+                foreach (PackageRelationship relationship in package.GetRelationshipsByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument"))
                 {
-                    PackageRelationship current = enumerator.Current;
-                    this.AddSignableItems(current, partsToSign, relationshipsToSign);
-                }
-                if (enumerator != null)
-                {
-                    enumerator.Dispose();
+                    this.AddSignableItems(relationship, partsToSign, relationshipsToSign);
                 }
                 PackageDigitalSignatureManager signatureManager = new PackageDigitalSignatureManager(package);
                 // The certificate is stored inside the signature part, so a verifier needs no
@@ -98,15 +90,15 @@ namespace SignUSBToken
                 signatureManager.CertificateOption = CertificateEmbeddingOption.InSignaturePart;
                 // The relationship selectors gathered alongside are signed too, so the relationships
                 // themselves cannot be changed unnoticed.
-                PackageDigitalSignature result = signatureManager.Sign((IEnumerable<Uri>)partsToSign, (X509Certificate)certificate, (IEnumerable<PackageRelationshipSelector>)relationshipsToSign);
+                signatureManager.Sign(partsToSign, certificate, relationshipsToSign);
                 package.Close();
-                flag = true;
+                signed = true;
             }
             catch (Exception ex)
             {
-                flag = false;
+                signed = false;
             }
-            return flag;
+            return signed;
         }
     }
 }
