@@ -68,19 +68,19 @@ namespace SignUSBToken
 				signedXml.AddReference(reference);
 				signedXml.AddReference(reference1);
 
-				XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-				XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
-				signedSigningTime0.SetAttribute("Target", "#" + signatureId);
+				signatureProperty.SetAttribute("Target", "#" + signatureId);
 
-				XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
 				// In this custom format "-" and "T" are copied as written. The ":" takes the
 				// current culture's time separator, and the year follows the current culture's
 				// calendar. No fraction or offset is written.
-				signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-				signedSigningTime0.AppendChild(signedSigningTime1);
-				signedSigningTime.AppendChild(signedSigningTime0);
+				signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+				signatureProperty.AppendChild(signingTime);
+				signatureProperties.AppendChild(signatureProperty);
 				// Add an Object to the XMLSignatureObject containing the signed
 				// SigningTime element.
 				DataObject SigningTimeObject = new DataObject();
@@ -88,7 +88,7 @@ namespace SignUSBToken
 				SigningTimeObject.Id = signingTimeId;
 				// DataObject.Data takes an XmlNodeList; selecting "." wraps the single
 				// SignatureProperties element.
-				SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+				SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 				// Add the object to the signature.
 				signedXml.AddObject(SigningTimeObject);
 
@@ -106,11 +106,11 @@ namespace SignUSBToken
 				// GetXml builds the element in a separate document, so appending it to doc without
 				// ImportNode throws.
 				XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-				XmlNode oldNode = doc.SelectSingleNode("/TDiep/CKSNNT");
+				XmlNode signerNode = doc.SelectSingleNode("/TDiep/CKSNNT");
 
 				// The signature is appended only after ComputeSignature. The enveloped-signature
 				// transform drops it again when a verifier recomputes the digest.
-				oldNode.AppendChild(newNode);
+				signerNode.AppendChild(newNode);
 			}
 			else
 			{
@@ -167,22 +167,22 @@ namespace SignUSBToken
 				signedXml.AddReference(reference);
 				signedXml.AddReference(reference1);
 
-				XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-				XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
-				signedSigningTime0.SetAttribute("Target", "#" + signatureId);
+				signatureProperty.SetAttribute("Target", "#" + signatureId);
 
-				XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+				XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-				signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-				signedSigningTime0.AppendChild(signedSigningTime1);
-				signedSigningTime.AppendChild(signedSigningTime0);
+				signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+				signatureProperty.AppendChild(signingTime);
+				signatureProperties.AppendChild(signatureProperty);
 				// Add an Object to the XMLSignatureObject containing the signed
 				// SigningTime element.
 				DataObject SigningTimeObject = new DataObject();
 
 				SigningTimeObject.Id = signingTimeId;
-				SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+				SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 				// Add the object to the signature.
 				signedXml.AddObject(SigningTimeObject);
 				
@@ -195,9 +195,9 @@ namespace SignUSBToken
 				signedXml.ComputeSignature();
 				XmlElement xmlDigitalSignature = signedXml.GetXml();
 				XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-				XmlNode oldNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
+				XmlNode signerNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
 
-				oldNode.AppendChild(newNode);
+				signerNode.AppendChild(newNode);
 			}
 
 			return doc;
@@ -246,22 +246,22 @@ namespace SignUSBToken
 			signedXml.AddReference(reference);
 			signedXml.AddReference(reference1);
 
-			XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime0.SetAttribute("Target", "#" + signatureId);
+			signatureProperty.SetAttribute("Target", "#" + signatureId);
 
-			XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-			signedSigningTime0.AppendChild(signedSigningTime1);
-			signedSigningTime.AppendChild(signedSigningTime0);
+			signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+			signatureProperty.AppendChild(signingTime);
+			signatureProperties.AppendChild(signatureProperty);
 			// Add an Object to the XMLSignatureObject containing the signed
 			// SigningTime element.
 			DataObject SigningTimeObject = new DataObject();
 
 			SigningTimeObject.Id = signingTimeId;
-			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+			SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 			
@@ -274,9 +274,9 @@ namespace SignUSBToken
 			signedXml.ComputeSignature();
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/CTu/DSCKS/TCTTNhap");
+			XmlNode signerNode = doc.SelectSingleNode("/CTu/DSCKS/TCTTNhap");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -319,20 +319,20 @@ namespace SignUSBToken
 			reference.DigestMethod = "http://www.w3.org/2001/04/xmlenc#sha256";
 			signedXml.AddReference(reference);
 
-			XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-			signedSigningTime0.AppendChild(signedSigningTime1);
-			signedSigningTime.AppendChild(signedSigningTime0);
+			signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+			signatureProperty.AppendChild(signingTime);
+			signatureProperties.AppendChild(signatureProperty);
 			// Add an Object to the XMLSignatureObject containing the signed
 			// SigningTime element.
 			DataObject SigningTimeObject = new DataObject();
 			// Set unique ID for XMLDSIG:Object tag, and bind it to the signature.
 
 			SigningTimeObject.Id = "SigningTime-" + Guid.NewGuid().ToString("N");
-			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+			SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 
@@ -355,9 +355,9 @@ namespace SignUSBToken
 			// Get the CKS XML representation.
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
+			XmlNode signerNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -389,25 +389,25 @@ namespace SignUSBToken
 			reference.Uri = "";
 			signedXml.AddReference(reference);
 
-			XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
 			// This Id is fixed, unlike the GUID-based object Id, so two signatures in one document
 			// would both carry it.
-			signedSigningTime0.SetAttribute("Id", "SignedPropertiesId");
+			signatureProperty.SetAttribute("Id", "SignedPropertiesId");
 
-			XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-			signedSigningTime0.AppendChild(signedSigningTime1);
-			signedSigningTime.AppendChild(signedSigningTime0);
+			signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+			signatureProperty.AppendChild(signingTime);
+			signatureProperties.AppendChild(signatureProperty);
 			// Add an Object to the XMLSignatureObject containing the signed
 			// SigningTime element.
 			DataObject SigningTimeObject = new DataObject();
 			// Set unique ID for XMLDSIG:Object tag, and bind it to the signature.
 
 			SigningTimeObject.Id = "SigningTime-" + Guid.NewGuid().ToString("N");
-			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+			SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 
@@ -428,9 +428,9 @@ namespace SignUSBToken
 			// Get the CKS XML representation.
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/TKhai/DSCKS/NNT");
+			XmlNode signerNode = doc.SelectSingleNode("/TKhai/DSCKS/NNT");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -469,22 +469,22 @@ namespace SignUSBToken
 			signedXml.AddReference(reference);
 			signedXml.AddReference(reference1);
 
-			XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime0.SetAttribute("Target", "#" + signatureId);
+			signatureProperty.SetAttribute("Target", "#" + signatureId);
 
-			XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-			signedSigningTime0.AppendChild(signedSigningTime1);
-			signedSigningTime.AppendChild(signedSigningTime0);
+			signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+			signatureProperty.AppendChild(signingTime);
+			signatureProperties.AppendChild(signatureProperty);
 			// Add an Object to the XMLSignatureObject containing the signed
 			// SigningTime element.
 			DataObject SigningTimeObject = new DataObject();
 
 			SigningTimeObject.Id = signingTimeId;
-			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+			SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 
@@ -498,9 +498,9 @@ namespace SignUSBToken
 
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/TKhai/DSCKS/NNT");
+			XmlNode signerNode = doc.SelectSingleNode("/TKhai/DSCKS/NNT");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -537,22 +537,22 @@ namespace SignUSBToken
 			signedXml.AddReference(reference);
 			signedXml.AddReference(reference1);
 
-			XmlElement signedSigningTime = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
-			XmlElement signedSigningTime0 = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime0.SetAttribute("Target", "#" + signatureId);
+			signatureProperty.SetAttribute("Target", "#" + signatureId);
 
-			XmlElement signedSigningTime1 = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
+			XmlElement signingTime = doc.CreateElement("SigningTime", "http://www.w3.org/2000/09/xmldsig#");
 
-			signedSigningTime1.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
-			signedSigningTime0.AppendChild(signedSigningTime1);
-			signedSigningTime.AppendChild(signedSigningTime0);
+			signingTime.InnerText = _date.ToString("yyyy-MM-ddTHH:mm:ss");
+			signatureProperty.AppendChild(signingTime);
+			signatureProperties.AppendChild(signatureProperty);
 			// Add an Object to the XMLSignatureObject containing the signed
 			// SigningTime element.
 			DataObject SigningTimeObject = new DataObject();
 
 			SigningTimeObject.Id = signingTimeId;
-			SigningTimeObject.Data = signedSigningTime.SelectNodes(".");
+			SigningTimeObject.Data = signatureProperties.SelectNodes(".");
 			// Add the object to the signature.
 			signedXml.AddObject(SigningTimeObject);
 
@@ -566,9 +566,9 @@ namespace SignUSBToken
 
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/TBao/DSCKS/NNT");
+			XmlNode signerNode = doc.SelectSingleNode("/TBao/DSCKS/NNT");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -598,12 +598,12 @@ namespace SignUSBToken
 			ngay.InnerText = _date.ToString("yyyy-MM-dd");
 
 
-			XmlNode nky = doc.SelectSingleNode("/HDon/DSCKS/NBan");
+			XmlNode nban = doc.SelectSingleNode("/HDon/DSCKS/NBan");
 			XmlElement sNky = doc.CreateElement("NKy");
 
 			sNky.InnerText = _date.ToString("yyyy-MM-dd");
 			// NKy is added before ComputeSignature, so the whole-document reference covers it.
-			nky.AppendChild(sNky);
+			nban.AppendChild(sNky);
 
 
 
@@ -631,9 +631,9 @@ namespace SignUSBToken
 
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
+			XmlNode signerNode = doc.SelectSingleNode("/HDon/DSCKS/NBan");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
@@ -671,9 +671,9 @@ namespace SignUSBToken
 			
 			XmlElement xmlDigitalSignature = signedXml.GetXml();
 			XmlNode newNode = doc.ImportNode(xmlDigitalSignature, true);
-			XmlNode oldNode = doc.SelectSingleNode("/HDon/DSCKS/NMua");
+			XmlNode signerNode = doc.SelectSingleNode("/HDon/DSCKS/NMua");
 
-			oldNode.AppendChild(newNode);
+			signerNode.AppendChild(newNode);
 
 			return doc;
 		}
