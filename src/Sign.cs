@@ -152,7 +152,7 @@ namespace SignUSBToken
             wsServer.NewMessageReceived += new SessionHandler<WebSocketSession, string>(WsServer_NewMessageReceived);
             wsServer.NewDataReceived += new SessionHandler<WebSocketSession, byte[]>(WsServer_NewDataReceived);
             wsServer.SessionClosed += new SessionHandler<WebSocketSession, CloseReason>(WsServer_SessionClosed);
-            bool started = wsServer.Start();
+            wsServer.Start();
         
         }
 
@@ -193,19 +193,19 @@ namespace SignUSBToken
             }
             catch
             {
-				string[] value2 = value.Split('*');
-                if (value2[1] == "company")
+				string[] parts = value.Split('*');
+                if (parts[1] == "company")
                 {
-                    InformationCompany _Company =  GetInformation.GetInformationCompany(value2[0]);
+                    InformationCompany _Company =  GetInformation.GetInformationCompany(parts[0]);
                     _Company.VersionNumber = "2.6.8";
                     string strJson = JsonConvert.SerializeObject(_Company);
                     session.Send(strJson);
                     session.Close();
                     return;
                 }
-                else if (value2[1] == "person")
+                else if (parts[1] == "person")
                 {
-                    InformationPerson _Person = GetInformation.GetInformationPerson(value2[0]);
+                    InformationPerson _Person = GetInformation.GetInformationPerson(parts[0]);
                     _Person.VersionNumber = "2.6.8";
                      
                     string strJson = JsonConvert.SerializeObject(_Person);
@@ -361,11 +361,11 @@ namespace SignUSBToken
                 XMLData xemlData = service.SendDataSignXML(_dataSignid, entry);
                 if (xemlData.status == 0)
                 {
-                    var Sign = SignXML.SignNBanSHA1DeductionCertification(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number,xemlData.date,xemlData.dateCreate);
-                    if (Sign != null)
+                    var signed = SignXML.SignNBanSHA1DeductionCertification(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number,xemlData.date,xemlData.dateCreate);
+                    if (signed != null)
                     {
 
-                        xemlData.xmlsign = Sign.InnerXml;
+                        xemlData.xmlsign = signed.InnerXml;
                         xemlData.status = 1;
                         xemlData.signUSBTokenV = versionsign;
                         entry.number = xemlData.number;
@@ -403,19 +403,19 @@ namespace SignUSBToken
                 XMLData xemlData = service.SendDataSignXML(_dataSignid, entry);
                 if (xemlData.status == 0)
                 {
-                    var Sign = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date,xemlData.dateCreate,_dataSignid.datatype);
-                    if(Sign!=null)
+                    var signed = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date,xemlData.dateCreate,_dataSignid.datatype);
+                    if(signed!=null)
                     {                       
-                        XmlNode xemlData1 = Sign.DocumentElement.SelectSingleNode("/HDon/DLHDon/TTChung/THDon");
-                        if (xemlData1 != null && xemlData1.InnerText.Contains("khởi tạo từ máy tính tiền"))
+                        XmlNode tthdon = signed.DocumentElement.SelectSingleNode("/HDon/DLHDon/TTChung/THDon");
+                        if (tthdon != null && tthdon.InnerText.Contains("khởi tạo từ máy tính tiền"))
                         {
-                            entry.xmlsign = Sign.InnerXml;
+                            entry.xmlsign = signed.InnerXml;
                             
                             xemlData = service.SendDataSignXML(_dataSignid, entry);
-                            Sign = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date, xemlData.dateCreate, _dataSignid.datatype);
-                            if (Sign != null)
+                            signed = SignXML.SignNBanSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.number, xemlData.date, xemlData.dateCreate, _dataSignid.datatype);
+                            if (signed != null)
                             {
-                                xemlData.xmlsign = Sign.InnerXml;
+                                xemlData.xmlsign = signed.InnerXml;
                                 xemlData.status = 1;
                                 xemlData.signUSBTokenV = versionsign;
                                 entry.number = xemlData.number;
@@ -428,7 +428,7 @@ namespace SignUSBToken
                         }
                         else
                         {
-                            xemlData.xmlsign = Sign.InnerXml;
+                            xemlData.xmlsign = signed.InnerXml;
                             xemlData.status = 1;
                             xemlData.signUSBTokenV = versionsign;
                             entry.number = xemlData.number;
@@ -466,11 +466,11 @@ namespace SignUSBToken
                 XMLData xemlData = service.SendDataSignXML(_dataSignid, entry);
                 if (xemlData.status == 0)
                 {
-                    var Sign = SignXML.SignRegistrationSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.date);
-                    if (Sign != null)
+                    var signed = SignXML.SignRegistrationSHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.date);
+                    if (signed != null)
                     {
 
-                        xemlData.xmlsign = Sign.InnerXml;
+                        xemlData.xmlsign = signed.InnerXml;
                         xemlData.status = 1;
                         xemlData.signUSBTokenV = versionsign;
                         
@@ -508,11 +508,11 @@ namespace SignUSBToken
                 XMLData xemlData = service.SendDataSignXML(_dataSignid, entry);
                 if (xemlData.status == 0)
                 {
-                    var Sign = SignXML.SignMessage04SHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.date);
-                    if (Sign != null)
+                    var signed = SignXML.SignMessage04SHA1(_X509Certificate2, xemlData.guiid.ToString("N"), xemlData.xmlsign, xemlData.date);
+                    if (signed != null)
                     {
 
-                        xemlData.xmlsign = Sign.InnerXml;
+                        xemlData.xmlsign = signed.InnerXml;
                         xemlData.status = 1;
                         xemlData.signUSBTokenV = versionsign;
                         entry.number = xemlData.number;
@@ -553,10 +553,10 @@ namespace SignUSBToken
             _dataSignS.CNDigitalSigntures = CNDigitalSigntures(_X509Certificate2);
             foreach (var entry in _dataSignS.lpdfsign)
             {
-                var Sign = SignPdf.SignFPdfStream(_X509Certificate2, entry.pdfsign);
-                if (Sign != null)
+                var signed = SignPdf.SignFPdfStream(_X509Certificate2, entry.pdfsign);
+                if (signed != null)
                 {
-                    entry.pdfsign = Sign;
+                    entry.pdfsign = signed;
                     entry.status = 1;
                 }
                 else
