@@ -126,18 +126,18 @@ namespace SignUSBToken
             // last attribute runs to the end of the string. The search is a plain substring
             // search, so _name can also match inside another attribute's text. Returns null when
             // _name is absent.
-            int dtlength = _subject.IndexOf(_name);
+            int index = _subject.IndexOf(_name);
 
-            if (dtlength != -1)
+            if (index != -1)
             {
-                var valuecert = _subject.Substring(dtlength + _name.Length + 1);
-                var dtDD = valuecert.IndexOf(',');
-                if (dtDD != -1)
+                var value = _subject.Substring(index + _name.Length + 1);
+                var comma = value.IndexOf(',');
+                if (comma != -1)
                 {
-                    valuecert = valuecert.Substring(0, dtDD);
-                    return valuecert;
+                    value = value.Substring(0, comma);
+                    return value;
                 }
-                return valuecert;
+                return value;
             }
             return null;
 
