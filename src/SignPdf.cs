@@ -22,7 +22,6 @@ namespace SignUSBToken
 
         public static bool SignFilePdf(X509Certificate2 cert, String InputFile, String OutputFile, DateTime time)
         {
-            Boolean result = false;
             var certParser = new X509CertificateParser();
             var chain = new[] { certParser.ReadCertificate(cert.RawData) };
 
@@ -43,8 +42,7 @@ namespace SignUSBToken
             design.appendText(new DesignSign.TextNode(CertificateInfo.GetSubjectFields(chain[0]).GetField("CN"), 1, 11));
             design.appendText(new DesignSign.TextNode("Ký ngày: " + String.Format("{0:dd/MM/yyyy}", time), 1, 9));
             // On failure SignFPdf has already shown a message box.
-            result = SignFPdf(cert, InputFile, OutputFile, design);
-            return result;
+            return SignFPdf(cert, InputFile, OutputFile, design);
         }
         #endregion
         #region sign stream
@@ -114,7 +112,6 @@ namespace SignUSBToken
             // The '\0' keeps the PDF version of the source, and the whole signed file is written
             // into os in memory, so callers get its bytes only after SignDetached returns.
             PdfStamper pdfStamper = PdfStamper.CreateSignature(pdfReader, os, '\0');
-            var pdfWriter = pdfStamper.Writer;
 
             var externalSignature = new X509Certificate2Signature(cert, "SHA-1");
 
@@ -170,7 +167,6 @@ namespace SignUSBToken
             // Creating the appearance
             MemoryStream os = new MemoryStream();
             PdfStamper pdfStamper = PdfStamper.CreateSignature(pdfReader, os, '\0');
-            var pdfWriter = pdfStamper.Writer;
 
             // Same flow as SignFPdfSHA1 except that the digest is SHA-256.
             var externalSignature = new X509Certificate2Signature(cert, "SHA-256");

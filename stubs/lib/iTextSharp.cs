@@ -164,7 +164,6 @@ namespace iTextSharp.text.pdf
         Stream os;
         readonly Dictionary<int, PdfContentByte> over = new Dictionary<int, PdfContentByte>();
         public PdfSignatureAppearance SignatureAppearance;
-        public PdfDocument Writer => reader.Doc;
         public static PdfStamper CreateSignature(PdfReader reader, Stream os, char pdfVersion)
         {
             var s = new PdfStamper { reader = reader, os = os };
