@@ -40,8 +40,7 @@ namespace SignUSBToken
                     var root = JsonConvert.DeserializeObject<dynamic>(GetHtml);
                     string token = root["token"];
 
-                    string tinRev = TaxCode;
-                    string postData = $"q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                    string postData = $"q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
                     string url = $"https://masothue.com/Ajax/Search/";
 
                     // All three calls go through the same HttpRequest, so its settings, such as
@@ -65,7 +64,7 @@ namespace SignUSBToken
                                 informationCompany.CompanyGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
                                 response = request.Get(url2);
                                 string GetHtml3 = "";
@@ -196,8 +195,7 @@ namespace SignUSBToken
                     var root = JsonConvert.DeserializeObject<dynamic>(GetHtml);
                     string token = root["token"];
 
-                    string tinRev = TaxCode;
-                    string postData = $"q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                    string postData = $"q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
                     string url = $"https://masothue.com/Ajax/Search/";
 
                     response = request.Post(url, postData, "application/x-www-form-urlencoded; charset=UTF-8");
@@ -216,7 +214,7 @@ namespace SignUSBToken
                                 informationPerson.PersonGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(tinRev)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
                                 response = request.Get(url2);
                                 string GetHtml3 = "";
