@@ -32,31 +32,31 @@ namespace SignUSBToken
                 // The JSON reply must hold a "token" field, which both the Ajax search and the
                 // result page URL use.
                 var response = request.Post("https://masothue.com/Ajax/Token/", "Content-type", "application/x-www-form-urlencoded; charset=UTF-8");
-                string GetHtml = "";
+                string tokenJson = "";
 
                 if (response.IsOK)
                 {
-                    GetHtml = response.ToString();
-                    var root = JsonConvert.DeserializeObject<dynamic>(GetHtml);
-                    string token = root["token"];
+                    tokenJson = response.ToString();
+                    var tokenReply = JsonConvert.DeserializeObject<dynamic>(tokenJson);
+                    string token = tokenReply["token"];
 
                     string postData = $"q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
-                    string url = $"https://masothue.com/Ajax/Search/";
+                    string searchUrl = $"https://masothue.com/Ajax/Search/";
 
                     // All three calls go through the same HttpRequest, so its settings, such as
                     // the user agent, apply to each.
-                    response = request.Post(url, postData, "application/x-www-form-urlencoded; charset=UTF-8");
+                    response = request.Post(searchUrl, postData, "application/x-www-form-urlencoded; charset=UTF-8");
 
-                    string GetHtml2 = "";
+                    string searchJson = "";
                     if (response.IsOK)
                     {
-                        GetHtml2 = response.ToString();
-                        var root2 = JsonConvert.DeserializeObject<dynamic>(GetHtml2);
+                        searchJson = response.ToString();
+                        var searchReply = JsonConvert.DeserializeObject<dynamic>(searchJson);
 
                         // Only success values 0 and 1 are handled, and any other value leaves the
                         // object as constructed. A missing "success" field or a reply that is not
                         // JSON throws, which leads to the fallback lookup.
-                        switch ((int)root2["success"])
+                        switch ((int)searchReply["success"])
                         {
                             case 0:
                                 informationCompany.CompanyCallbackError = "Không tìm thấy thông tin. Vui lòng kiểm tra lại MST";
@@ -64,17 +64,17 @@ namespace SignUSBToken
                                 informationCompany.CompanyGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                                string pageUrl = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
-                                response = request.Get(url2);
-                                string GetHtml3 = "";
+                                response = request.Get(pageUrl);
+                                string pageHtml = "";
                                 if (response.IsOK)
                                 {
-                                    GetHtml3 = response.ToString();
+                                    pageHtml = response.ToString();
 
                                     var doc = new HtmlAgilityPack.HtmlDocument();
                                     Console.Write(doc);
-                                    doc.LoadHtml(GetHtml3);
+                                    doc.LoadHtml(pageHtml);
                                     // If the page lacks table.table-taxinfo, its tbody or any row,
                                     // a step in this chain yields null and the next call throws,
                                     // which leads to the fallback lookup.
@@ -187,26 +187,26 @@ namespace SignUSBToken
                 var request = new HttpRequest();
                 request.UserAgent = "Mozilla/5.0 (Macintosh; Intel Mac OS X 10_15_7) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/90.0.4430.93 Safari/537.36";
                 var response = request.Post("https://masothue.com/Ajax/Token/", "Content-type", "application/x-www-form-urlencoded; charset=UTF-8");
-                string GetHtml = "";
+                string tokenJson = "";
 
                 if (response.IsOK)
                 {
-                    GetHtml = response.ToString();
-                    var root = JsonConvert.DeserializeObject<dynamic>(GetHtml);
-                    string token = root["token"];
+                    tokenJson = response.ToString();
+                    var tokenReply = JsonConvert.DeserializeObject<dynamic>(tokenJson);
+                    string token = tokenReply["token"];
 
                     string postData = $"q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
-                    string url = $"https://masothue.com/Ajax/Search/";
+                    string searchUrl = $"https://masothue.com/Ajax/Search/";
 
-                    response = request.Post(url, postData, "application/x-www-form-urlencoded; charset=UTF-8");
+                    response = request.Post(searchUrl, postData, "application/x-www-form-urlencoded; charset=UTF-8");
 
-                    string GetHtml2 = "";
+                    string searchJson = "";
                     if (response.IsOK)
                     {
-                        GetHtml2 = response.ToString();
-                        var root2 = JsonConvert.DeserializeObject<dynamic>(GetHtml2);
+                        searchJson = response.ToString();
+                        var searchReply = JsonConvert.DeserializeObject<dynamic>(searchJson);
 
-                        switch ((int)root2["success"])
+                        switch ((int)searchReply["success"])
                         {
                             case 0:
                                 informationPerson.PersonCallbackError = "Không tìm thấy thông tin. Vui lòng kiểm tra lại MST";
@@ -214,17 +214,17 @@ namespace SignUSBToken
                                 informationPerson.PersonGetStatus = false;
                                 break;
                             case 1:
-                                string url2 = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
+                                string pageUrl = $"https://masothue.com/Search/?q={WebUtility.UrlEncode(TaxCode)}&type=auto&token={WebUtility.UrlEncode(token)}&force-search=1";
 
-                                response = request.Get(url2);
-                                string GetHtml3 = "";
+                                response = request.Get(pageUrl);
+                                string pageHtml = "";
                                 if (response.IsOK)
                                 {
-                                    GetHtml3 = response.ToString();
+                                    pageHtml = response.ToString();
 
                                     var doc = new HtmlAgilityPack.HtmlDocument();
                                     Console.Write(doc);
-                                    doc.LoadHtml(GetHtml3);
+                                    doc.LoadHtml(pageHtml);
                                     var parentNodes = doc.DocumentNode
                                     .QuerySelector("table.table-taxinfo")
                                     .QuerySelector("tbody")
