@@ -23,7 +23,7 @@ namespace SignUSBToken
 		public static XmlDocument SignNBanSHA1(X509Certificate2 cert, string _id, string _xml, int _numberinvoice, DateTime _date, DateTime _datecreate, string _datatype)
 		{
 			// A fresh GUID in "N" form (32 hex digits, no hyphens) keeps the object Id unique per
-			// call. The same string is both the DataObject Id and reference1's URI, so the two
+			// call. The same string is both the DataObject Id and signingTimeReference's URI, so the two
 			// must stay in step.
 			string signingTimeId = "SigningTime-" + Guid.NewGuid().ToString("N");
 			// This Id is built from the certificate serial number, so every signature made with
@@ -60,13 +60,13 @@ namespace SignUSBToken
 
 				// This reference has no transforms and digests the SigningTime object inside the
 				// signature, which binds the signing time to it.
-				Reference reference1 = new Reference(string.Empty);
+				Reference signingTimeReference = new Reference(string.Empty);
 
-				reference1.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
-				reference1.Uri = "#" + signingTimeId;
+				signingTimeReference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+				signingTimeReference.Uri = "#" + signingTimeId;
 
 				signedXml.AddReference(reference);
-				signedXml.AddReference(reference1);
+				signedXml.AddReference(signingTimeReference);
 
 				XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
 				XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
@@ -159,13 +159,13 @@ namespace SignUSBToken
 				// Only that element is digested, not the whole HDon.
 				reference.Uri = "#SigningData-" + _id;
 
-				Reference reference1 = new Reference(string.Empty);
+				Reference signingTimeReference = new Reference(string.Empty);
 
-				reference1.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
-				reference1.Uri = "#" + signingTimeId;
+				signingTimeReference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+				signingTimeReference.Uri = "#" + signingTimeId;
 
 				signedXml.AddReference(reference);
-				signedXml.AddReference(reference1);
+				signedXml.AddReference(signingTimeReference);
 
 				XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
 				XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
@@ -238,13 +238,13 @@ namespace SignUSBToken
 			reference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
 			reference.Uri = "#SigningData-" + _id;
 
-			Reference reference1 = new Reference(string.Empty);
+			Reference signingTimeReference = new Reference(string.Empty);
 
-			reference1.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
-			reference1.Uri = "#" + signingTimeId;
+			signingTimeReference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+			signingTimeReference.Uri = "#" + signingTimeId;
 
 			signedXml.AddReference(reference);
-			signedXml.AddReference(reference1);
+			signedXml.AddReference(signingTimeReference);
 
 			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
 			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
@@ -338,9 +338,9 @@ namespace SignUSBToken
 
 			// This reference digests the SigningTime object, which binds the signing time to the
 			// signature.
-			Reference reference1 = new Reference("#" + SigningTimeObject.Id);
-			reference1.DigestMethod = "http://www.w3.org/2001/04/xmlenc#sha256";
-			signedXml.AddReference(reference1);
+			Reference signingTimeReference = new Reference("#" + SigningTimeObject.Id);
+			signingTimeReference.DigestMethod = "http://www.w3.org/2001/04/xmlenc#sha256";
+			signedXml.AddReference(signingTimeReference);
 
 			// Add the key to the signature.
 			KeyInfo keyInfo = new KeyInfo();
@@ -461,13 +461,13 @@ namespace SignUSBToken
 			reference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
 			reference.Uri = "#SigningData-" + _id;
 
-			Reference reference1 = new Reference(string.Empty);
+			Reference signingTimeReference = new Reference(string.Empty);
 
-			reference1.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
-			reference1.Uri = "#" + signingTimeId;
+			signingTimeReference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+			signingTimeReference.Uri = "#" + signingTimeId;
 
 			signedXml.AddReference(reference);
-			signedXml.AddReference(reference1);
+			signedXml.AddReference(signingTimeReference);
 
 			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
 			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
@@ -529,13 +529,13 @@ namespace SignUSBToken
 			reference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
 			reference.Uri = "#SigningData-" + _id;
 
-			Reference reference1 = new Reference(string.Empty);
+			Reference signingTimeReference = new Reference(string.Empty);
 
-			reference1.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
-			reference1.Uri = "#" + signingTimeId;
+			signingTimeReference.DigestMethod = "http://www.w3.org/2000/09/xmldsig#sha1";
+			signingTimeReference.Uri = "#" + signingTimeId;
 
 			signedXml.AddReference(reference);
-			signedXml.AddReference(reference1);
+			signedXml.AddReference(signingTimeReference);
 
 			XmlElement signatureProperties = doc.CreateElement("SignatureProperties", "http://www.w3.org/2000/09/xmldsig#");
 			XmlElement signatureProperty = doc.CreateElement("SignatureProperty", "http://www.w3.org/2000/09/xmldsig#");
